@@ -56,14 +56,14 @@ namespace GALREVAN.FtpService.StorageProvider.FileZilla
 
         public async Task<FtpUser> SaveFtpUser(FtpUser ftpUser)
         {
-            // The new account's folder gets these rights, so users can list, create and delete
-            // files and subfolders but have no separate file read flag here.
-            AccessRights rights = AccessRights.FileWrite | AccessRights.FileDelete | AccessRights.FileAppend | AccessRights.DirCreate | AccessRights.DirDelete | AccessRights.DirList | AccessRights.DirSubdirs | AccessRights.IsHome;
+            // The new account's folder gets these rights, so users can read, list, create and
+            // delete files and subfolders.
+            AccessRights rights = AccessRights.FileRead | AccessRights.FileWrite | AccessRights.FileDelete | AccessRights.FileAppend | AccessRights.DirCreate | AccessRights.DirDelete | AccessRights.DirList | AccessRights.DirSubdirs | AccessRights.IsHome;
             // For example, base "D:\Ftp" and user "alice" give "D:\Ftp\alice".
-            ftpUser.Path = _fileZillaSettings.HomeBaseDirectory + "\\" + ftpUser.Username;
+            ftpUser.Path = _fileZillaSettings.HomeBaseDirectory + Path.DirectorySeparatorChar + ftpUser.Username;
             // Adding a separator and then trimming it makes "D:\Ftp\" and "D:\Ftp" normalize to
             // the same text as the parent of the home path.
-            var baseDirectory = Path.TrimEndingDirectorySeparator(Path.GetFullPath(_fileZillaSettings.HomeBaseDirectory + "\\"));
+            var baseDirectory = Path.TrimEndingDirectorySeparator(Path.GetFullPath(_fileZillaSettings.HomeBaseDirectory + Path.DirectorySeparatorChar));
             var homeDirectory = Path.GetFullPath(ftpUser.Path);
             // Names such as "..\x" or "a\b" resolve to a different parent, so they are rejected
             // before any folder or account is touched.
