@@ -34,8 +34,9 @@ namespace GALREVAN.FtpService.StorageProvider.FileZilla
                 {
                     return null;
                 }
+                SharedFolder home = user.SharedFolders.FirstOrDefault(x => x.AccessRights.HasFlag(AccessRights.IsHome));
+                return new FtpUser { Username = user.UserName, Path = home?.Directory, Permissions = home?.AccessRights.ToString() };
             }
-            return null;
         }
 
         public async Task DeleteFtpUser(string username)
