@@ -8,7 +8,6 @@ using GALREVAN.FtpService.StorageProvider.FileZilla;
 using GALREVAN.FtpService.StorageProviders;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
-using ConfigurationBinder = Microsoft.Extensions.Configuration.ConfigurationBinder;
 using GALREVAN.Framework.Services.Cache;
 
 namespace GALREVAN.FtpService.Business
@@ -17,12 +16,12 @@ namespace GALREVAN.FtpService.Business
     {
         public static IServiceCollection RegisterFileZillaFtpProviderComponents(this IServiceCollection services, IConfiguration configuration)
         {
-            ServiceCollectionExtensions.RegisterCacheComponents(services, configuration);
-            var fileZillaSettings = ConfigurationBinder.Get<FileZillaSettings>(configuration.GetSection("FileZillaSettings"));
+            services.RegisterCacheComponents(configuration);
+            var fileZillaSettings = configuration.GetSection("FileZillaSettings").Get<FileZillaSettings>();
             // The settings are bound only once, here, so every transient provider receives this
             // same instance.
-            ServiceCollectionServiceExtensions.AddSingleton(services, typeof(FileZillaSettings), fileZillaSettings);
-            ServiceCollectionServiceExtensions.AddTransient<IFtpProvider, FileZillaFtpProvider>(services);
+            services.AddSingleton(typeof(FileZillaSettings), fileZillaSettings);
+            services.AddTransient<IFtpProvider, FileZillaFtpProvider>();
             return services;
         }
     }
