@@ -44,14 +44,12 @@ namespace GALREVAN.FtpService.StorageProvider.FileZilla
             using (var fileZillaApi = new FileZillaApi())
             {
                 fileZillaApi.Connect(_fileZillaSettings.AdminPassword);
-                var state = fileZillaApi.GetServerState();
+                fileZillaApi.GetServerState();
                 var accounts = fileZillaApi.GetAccountSettings();
                 // Removes every account with exactly this name, using a case-sensitive match; if
                 // none matches, the unchanged settings are still written back.
                 accounts.Users.RemoveAll(x => x.UserName == username);
                 fileZillaApi.SetAccountSettings(accounts);
-
-                return;
             }
         }
 
@@ -82,7 +80,7 @@ namespace GALREVAN.FtpService.StorageProvider.FileZilla
             using (var fileZillaApi = new FileZillaApi())
             {
                 fileZillaApi.Connect(_fileZillaSettings.AdminPassword);
-                var state = fileZillaApi.GetServerState();
+                fileZillaApi.GetServerState();
                 var accounts = fileZillaApi.GetAccountSettings();
                 User user = accounts.Users.FirstOrDefault(x => x.UserName == ftpUser.Username);
                 // An existing account only gets the new password, and its folders and rights stay
